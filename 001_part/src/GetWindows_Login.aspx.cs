@@ -227,6 +227,7 @@ public partial class GetWindows_Login : System.Web.UI.Page
                             Double TotalMinutes = diff.TotalMinutes;
                             if (TotalMinutes < 30)
                             {
+                                rm = new System.Resources.ResourceManager(Convert.ToString(ConfigurationManager.AppSettings["DefaultLanguage"]), Assembly.Load("App_GlobalResources"));
                                 Message(rm.GetString("Alert_Thisuseraccounthasbeenlocked", ci));
                                 return;
                             }

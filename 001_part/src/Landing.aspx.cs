@@ -193,6 +193,7 @@ public partial class Landing : Base.BasePage
             {
                 // If the data is not in the cache, add it to the Cache object
                 TimeSpan OffsetTime = new TimeSpan(0, 0, System.Web.HttpContext.Current.Session.Timeout, 0, 0);
+                System.Web.HttpContext.Current.Cache.Remove("ActiveYearSetting");
 
                 System.Web.HttpContext.Current.Cache.Insert("ActiveYearSetting", strActYrSett, null, DateTime.MaxValue, OffsetTime, System.Web.Caching.CacheItemPriority.NotRemovable, null);
             }

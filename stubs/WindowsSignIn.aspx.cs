@@ -1,0 +1,24 @@
+// Stand-in for the Windows identity and the directory, which this host cannot give
+// (Request.LogonUserIdentity is not implemented by Mono): the user name comes from the query
+// (WindowsSignIn.aspx?user=admin), and the sign-in page's own code runs from its settings checks
+// to the user's sign-in, with the two fields that its directory lookup fills set here.
+using System;
+using System.Reflection;
+
+public class WindowsSignIn : GetWindows_Login
+{
+    protected override void OnLoad(EventArgs e)
+    {
+        base.OnLoad(e);
+        Page_Load(this, e);
+        string userName = Convert.ToString(Request.QueryString["user"]);
+        SetField("strDomainusername", userName);
+        SetField("ds_UserName", new cls_Common().UserAuthenticateDomain(userName));
+        typeof(GetWindows_Login).GetMethod("DomainloginCheckUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
+    }
+
+    private void SetField(string name, object value)
+    {
+        typeof(GetWindows_Login).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, value);
+    }
+}
