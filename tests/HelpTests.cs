@@ -10,9 +10,7 @@ namespace TimeAttendance.Tests
         [Fact]
         public void User_with_the_right_sees_header_and_breadcrumb_also_after_postback()
         {
-            Host.PrepareSignIn();
-            Host host = new Host();
-            host.SignIn("admin");
+            Host host = Host.SignedIn("admin");
             HttpResponseMessage page = host.Get("Help/Help.aspx");
             Assert.Equal(HttpStatusCode.OK, page.StatusCode);
             string trail = "<span><a href=\"/Landing.aspx\">Home</a></span><span> &gt; </span><span>Help</span>";
@@ -28,10 +26,8 @@ namespace TimeAttendance.Tests
         public void Help_is_refused_without_session_or_right()
         {
             Assert.EndsWith("/Index.aspx", Host.Location(new Host().Get("Help/Help.aspx")));
-            Host.PrepareSignIn();
             Host.AddPlainEmployee();
-            Host host = new Host();
-            host.SignIn("user2");
+            Host host = Host.SignedIn("user2");
             Assert.Equal(HttpStatusCode.OK, host.Get("Landing.aspx").StatusCode);
             Assert.EndsWith("/Index.aspx", Host.Location(host.Get("Help/Help.aspx")));
         }

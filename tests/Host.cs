@@ -22,10 +22,10 @@ namespace TimeAttendance.Tests
 
         readonly HttpClient client;
 
-        public Host()
+        public Host(int timeoutSeconds = 180)
         {
             client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() });
-            client.Timeout = TimeSpan.FromMinutes(3);
+            client.Timeout = TimeSpan.FromSeconds(timeoutSeconds);
         }
 
         public HttpResponseMessage Get(string path)
@@ -80,8 +80,16 @@ namespace TimeAttendance.Tests
             int seen = 0;
             for (int i = 0; i < 120 && seen < 2; i++)
             {
-                HttpStatusCode status = new Host().Get("TA_UI_Database_Configuration.aspx").StatusCode;
-                seen = status == (configured ? HttpStatusCode.Found : HttpStatusCode.OK) ? seen + 1 : 0;
+                try
+                {
+                    // a request that reaches the site while it restarts is never answered
+                    HttpStatusCode status = new Host(10).Get("TA_UI_Database_Configuration.aspx").StatusCode;
+                    seen = status == (configured ? HttpStatusCode.Found : HttpStatusCode.OK) ? seen + 1 : 0;
+                }
+                catch (AggregateException)
+                {
+                    seen = 0;
+                }
                 Thread.Sleep(seen == 1 ? 3000 : 1000);
             }
             if (seen < 2)
@@ -131,6 +139,15 @@ namespace TimeAttendance.Tests
         public HttpResponseMessage SignIn(string user)
         {
             return Get("WindowsSignIn.aspx?user=" + user);
+        }
+
+        // A browser session in which the user has signed in
+        public static Host SignedIn(string user)
+        {
+            PrepareSignIn();
+            Host host = new Host();
+            host.SignIn(user);
+            return host;
         }
     }
 }

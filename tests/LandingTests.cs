@@ -8,10 +8,7 @@ namespace TimeAttendance.Tests
     {
         static string SignedInLanding()
         {
-            Host.PrepareSignIn();
-            Host host = new Host();
-            host.SignIn("admin");
-            HttpResponseMessage page = host.Get("Landing.aspx");
+            HttpResponseMessage page = Host.SignedIn("admin").Get("Landing.aspx");
             Assert.Equal(HttpStatusCode.OK, page.StatusCode);
             return Host.Body(page);
         }
