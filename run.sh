@@ -79,7 +79,7 @@ CONF
 setsid nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1 &
 echo $! >"$RUN/fastcgi.pid"
 nginx -c "$RUN/nginx.conf"
-for _ in $(seq 120); do curl -s -o /dev/null http://127.0.0.1:8080/TA_UI_Database_Configuration.aspx && break; sleep 1; done
+for _ in $(seq 120); do curl -sf -o /dev/null http://127.0.0.1:8080/TA_UI_Database_Configuration.aspx && break; sleep 1; done
 
 cat <<TXT
 The application runs at http://127.0.0.1:8080/

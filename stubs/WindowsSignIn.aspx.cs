@@ -11,10 +11,17 @@ public class WindowsSignIn : GetWindows_Login
     {
         base.OnLoad(e);
         Page_Load(this, e);
+        if (Response.IsRequestBeingRedirected)
+        {
+            // the settings checks sent the user on: Mono does not always end the request there
+            return;
+        }
         string userName = Convert.ToString(Request.QueryString["user"]);
         SetField("strDomainusername", userName);
         SetField("ds_UserName", new cls_Common().UserAuthenticateDomain(userName));
-        typeof(GetWindows_Login).GetMethod("DomainloginCheckUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
+        // called as a delegate, not through MethodInfo.Invoke, so that the page's Response.Redirect
+        // ends the request the way it does when the page calls it (Mono fails the request otherwise)
+        ((Action)Delegate.CreateDelegate(typeof(Action), this, "DomainloginCheckUser"))();
     }
 
     private void SetField(string name, object value)

@@ -101,7 +101,12 @@ namespace TimeAttendance.Tests
         public static void Unconfigure()
         {
             string config = File.ReadAllText(Path.Combine(Site, "web.config"));
-            File.WriteAllText(Path.Combine(Site, "web.config"), Regex.Replace(config, "(name=\"DBConnection\" connectionString=\")[^\"]*", "$1"));
+            string unconfigured = Regex.Replace(config, "(name=\"DBConnection\" connectionString=\")[^\"]*", "$1");
+            if (unconfigured != config)
+            {
+                // each write of web.config restarts the site
+                File.WriteAllText(Path.Combine(Site, "web.config"), unconfigured);
+            }
             WaitConfigured(false);
         }
 

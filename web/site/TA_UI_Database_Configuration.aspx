@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="TA_UI_Database_Configuration" %>
+<%@ Page Language="C#" AutoEventWireup="true" EnableSessionState="false" Inherits="TA_UI_Database_Configuration" %>
+<%-- No session: saving rewrites web.config, which restarts the application while the request still runs --%>
 <!DOCTYPE html>
 <html>
 <head runat="server"><title>Database Configuration</title></head>
