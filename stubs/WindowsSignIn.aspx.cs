@@ -7,10 +7,14 @@ using System.Reflection;
 
 public class WindowsSignIn : GetWindows_Login
 {
+    private bool inSettingsChecks;
+
     protected override void OnLoad(EventArgs e)
     {
         base.OnLoad(e);
+        inSettingsChecks = true;
         Page_Load(this, e);
+        inSettingsChecks = false;
         if (Response.IsRequestBeingRedirected)
         {
             // the settings checks sent the user on: Mono does not always end the request there
@@ -22,6 +26,15 @@ public class WindowsSignIn : GetWindows_Login
         // called as a delegate, not through MethodInfo.Invoke, so that the page's Response.Redirect
         // ends the request the way it does when the page calls it (Mono fails the request otherwise)
         ((Action)Delegate.CreateDelegate(typeof(Action), this, "DomainloginCheckUser"))();
+    }
+
+    // the page's message for its failed directory lookup, which this stand-in replaces, is not shown
+    public override void RegisterStartupScript(string key, string script)
+    {
+        if (!inSettingsChecks)
+        {
+            base.RegisterStartupScript(key, script);
+        }
     }
 
     private void SetField(string name, object value)

@@ -19,6 +19,8 @@ namespace TimeAttendance.Tests
             Assert.Equal(HttpStatusCode.Found, signIn.StatusCode);
             Assert.EndsWith("/TA_UI_Valid.aspx", Host.Location(signIn));
             Assert.Equal(HttpStatusCode.OK, host.Get("Landing.aspx").StatusCode);
+            // the directory lookup fails on this host: the sign-in page says why
+            Assert.NotEqual("", Host.Alert(new Host().Get("GetWindows_Login.aspx")));
         }
 
         [Fact]

@@ -160,9 +160,18 @@ public partial class GetWindows_Login : System.Web.UI.Page
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            Message(ex.Message);
+        }
+        finally
+        {
+            if (results != null)
+            {
+                results.Dispose();
+            }
+            mySearcher.Dispose();
+            myDirectoryEntry.Dispose();
         }
     }
     private void DomainloginCheckUser()
@@ -179,12 +188,11 @@ public partial class GetWindows_Login : System.Web.UI.Page
                 {
                     try
                     {
-                        DirectoryInfo dir1 = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory + "Masters");
+                        DirectoryInfo dir1 = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory + "LoginImage");
                         FileInfo[] info = dir1.GetFiles("*.bmp");
                         foreach (FileInfo f in info)
                         {
-                            string img_source = AppDomain.CurrentDomain.BaseDirectory + "LoginImage\\";
-                            File.Delete(img_source + Convert.ToString(f));
+                            File.Delete(f.FullName);
                         }
                         string imgPath = "LoginImage/" + Convert.ToString(ds_UserName.Tables[0].Rows[0][0]) + ".bmp";
                         string filename = (ds_UserName.Tables[0].Rows[0][0] + ".bmp");

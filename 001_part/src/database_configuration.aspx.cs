@@ -567,9 +567,9 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
                 }
             }
         }
-        catch (Exception er)
+        catch (Exception)
         {
-            Response.Write(er.Message);
+            throw;
         }
         finally
         {
@@ -605,9 +605,9 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
                 }
             }
         }
-        catch (Exception er)
+        catch (Exception)
         {
-            Response.Write(er.Message);
+            throw;
         }
         finally
         {
