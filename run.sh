@@ -32,9 +32,9 @@ mkdir -p "$SITE/bin"
 dotnet build "$ROOT/web/TimeAttendance.csproj" -c Release -o "$SITE/bin" -nologo -v quiet
 dotnet build "$ROOT/web/App_GlobalResources/App_GlobalResources.csproj" -c Release -o "$SITE/bin" -nologo -v quiet
 
-# The site: pages, settings (web.config is kept once written: the configuration page rewrites it),
-# the sign-in stand-in, the folders the pages use, and the services' configuration files
-(cd "$ROOT/web/site" && find . -type f ! -name web.config -exec cp --parents {} "$SITE/" \;)
+# The site: pages (their code-behind is built above), settings (web.config is kept once written: the
+# configuration page rewrites it), the sign-in stand-in, the folders the pages use, and the services' configuration files
+(cd "$ROOT/web/site" && find . -type f ! -name web.config ! -name '*.cs' -exec cp --parents {} "$SITE/" \;)
 [ -f "$SITE/web.config" ] || cp "$ROOT/web/site/web.config" "$SITE/web.config"
 cp "$ROOT/stubs/WindowsSignIn.aspx" "$SITE/"
 mkdir -p "$SITE/LicenseFile" "$SITE/Masters" "$SITE/LoginImage"
