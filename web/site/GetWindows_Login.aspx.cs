@@ -86,9 +86,9 @@ public partial class GetWindows_Login : System.Web.UI.Page
     {
         try
         {
-            System.Globalization.CultureInfo billingCulture = new System.Globalization.CultureInfo("en-us");
-            billingCulture.DateTimeFormat.ShortDatePattern = "MM/dd/yyyy";
-            System.Threading.Thread.CurrentThread.CurrentCulture = billingCulture;
+            System.Globalization.CultureInfo pageCulture = new System.Globalization.CultureInfo("en-us");
+            pageCulture.DateTimeFormat.ShortDatePattern = "MM/dd/yyyy";
+            System.Threading.Thread.CurrentThread.CurrentCulture = pageCulture;
             //// for Database connectin Start
             DataSet checkds = new DataSet();
             string errorcode = "0";

@@ -406,11 +406,11 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
     {
         string strPath = string.Empty;
 
-        string[] Files_1 = System.IO.Directory.GetFiles(Server.MapPath("TimecheckCollectRawDataSetup"), "*.txt");
-        int length = Files_1.Length;
+        string[] setupFiles = System.IO.Directory.GetFiles(Server.MapPath("TimecheckCollectRawDataSetup"), "*.txt");
+        int length = setupFiles.Length;
         if (length > 0)
         {
-            string readPath = Files_1[length - 1].ToString();
+            string readPath = setupFiles[length - 1].ToString();
             FileStream fstrmRead = new FileStream(readPath, FileMode.Open);
             StreamReader strmRead = new StreamReader(fstrmRead);
             strPath = strmRead.ReadToEnd();
@@ -428,11 +428,11 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
     {
         string strPath = string.Empty;
 
-        string[] Files_1 = System.IO.Directory.GetFiles(Server.MapPath("TimecheckDataProcessSetup"), "*.txt");
-        int length = Files_1.Length;
+        string[] setupFiles = System.IO.Directory.GetFiles(Server.MapPath("TimecheckDataProcessSetup"), "*.txt");
+        int length = setupFiles.Length;
         if (length > 0)
         {
-            string readPath = Files_1[length - 1].ToString();
+            string readPath = setupFiles[length - 1].ToString();
             FileStream fstrmRead = new FileStream(readPath, FileMode.Open);
             StreamReader strmRead = new StreamReader(fstrmRead);
             strPath = strmRead.ReadToEnd();
@@ -450,11 +450,11 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
     {
         string strPath = string.Empty;
 
-        string[] Files_2 = System.IO.Directory.GetFiles(Server.MapPath("TimecheckEmailSchedulerSetup"), "*.txt");
-        int length = Files_2.Length;
+        string[] setupFiles = System.IO.Directory.GetFiles(Server.MapPath("TimecheckEmailSchedulerSetup"), "*.txt");
+        int length = setupFiles.Length;
         if (length > 0)
         {
-            string readPath = Files_2[length - 1].ToString();
+            string readPath = setupFiles[length - 1].ToString();
             FileStream fstrmRead = new FileStream(readPath, FileMode.Open);
             StreamReader strmRead = new StreamReader(fstrmRead);
             strPath = strmRead.ReadToEnd();
