@@ -797,14 +797,14 @@ public partial class GetWindows_Login : System.Web.UI.Page
     private void Message(string messageContent)
     {
         string scriptString = "<script language='javascript' type='text/javascript'>";
-        scriptString = scriptString + "alert('" + ((string)messageContent).Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
+        scriptString = scriptString + "alert('" + messageContent.Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
         scriptString = scriptString + " </script>";
         RegisterStartupScript("setScript", scriptString);
     }
     private void MessageWithRedirect(string messageContent, string ToPage)
     {
         string scriptString = "<script language='javascript' type='text/javascript'>";
-        scriptString = scriptString + "alert('" + ((string)messageContent).Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
+        scriptString = scriptString + "alert('" + messageContent.Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
         scriptString = scriptString + "location.href='" + ToPage + "';";
         scriptString = scriptString + " </script>";
         RegisterStartupScript("setScript", scriptString);

@@ -84,7 +84,7 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
         try
         {
 
-            gstrServerName = Server.MachineName.ToString();
+            gstrServerName = Server.MachineName;
 
         }
         catch (Exception ex)
@@ -410,7 +410,7 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
         int length = setupFiles.Length;
         if (length > 0)
         {
-            string readPath = setupFiles[length - 1].ToString();
+            string readPath = setupFiles[length - 1];
             FileStream fstrmRead = new FileStream(readPath, FileMode.Open);
             StreamReader strmRead = new StreamReader(fstrmRead);
             strPath = strmRead.ReadToEnd();
@@ -418,7 +418,7 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
             fstrmRead.Close();
         }
 
-        strRawDataFileName = strPath.ToString().Trim();
+        strRawDataFileName = strPath.Trim();
 
         return strRawDataFileName;
     }
@@ -432,7 +432,7 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
         int length = setupFiles.Length;
         if (length > 0)
         {
-            string readPath = setupFiles[length - 1].ToString();
+            string readPath = setupFiles[length - 1];
             FileStream fstrmRead = new FileStream(readPath, FileMode.Open);
             StreamReader strmRead = new StreamReader(fstrmRead);
             strPath = strmRead.ReadToEnd();
@@ -440,7 +440,7 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
             fstrmRead.Close();
         }
 
-        strDataProcessFileName = strPath.ToString().Trim();
+        strDataProcessFileName = strPath.Trim();
 
         return strDataProcessFileName;
     }
@@ -454,14 +454,14 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
         int length = setupFiles.Length;
         if (length > 0)
         {
-            string readPath = setupFiles[length - 1].ToString();
+            string readPath = setupFiles[length - 1];
             FileStream fstrmRead = new FileStream(readPath, FileMode.Open);
             StreamReader strmRead = new StreamReader(fstrmRead);
             strPath = strmRead.ReadToEnd();
             strmRead.Close();
             fstrmRead.Close();
         }
-        strEmailSchedularFileName = strPath.ToString().Trim();
+        strEmailSchedularFileName = strPath.Trim();
 
         return strEmailSchedularFileName;
     }
@@ -547,7 +547,6 @@ public partial class TA_UI_Database_Configuration : Base.BasePage
         try
         {           
 
-            IPrincipal currentUser = User;
             WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
             impersonationContext = currentIdentity.Impersonate();
             System.ServiceProcess.ServiceController[] scServices;
