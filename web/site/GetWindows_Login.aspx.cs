@@ -128,7 +128,7 @@ public partial class GetWindows_Login : System.Web.UI.Page
                 ActivePwd = Encryption.Decrypt(Convert.ToString(Session["DomainAdminPassword"]), "Domain");
                 DomainName = Convert.ToString(Session["DomainName"]);
                 myDirectoryEntry = new DirectoryEntry("LDAP://" + DomainName, ActiveuserName, ActivePwd);
-                mySearcher = new DirectorySearcher(myDirectoryEntry, "(&(SAMAccountName=" + System.Web.HttpContext.Current.Request.LogonUserIdentity.Name.ToString().Split('\\').Last() + ")(objectClass=user)(objectCategory=person))");
+                mySearcher = new DirectorySearcher(myDirectoryEntry, "(&(SAMAccountName=" + System.Web.HttpContext.Current.Request.LogonUserIdentity.Name.Split('\\').Last() + ")(objectClass=user)(objectCategory=person))");
                 results = mySearcher.FindAll();
 
                 if (results != null)
@@ -143,7 +143,7 @@ public partial class GetWindows_Login : System.Web.UI.Page
                     }
                     if (strDomainusername == string.Empty)
                     {
-                        strDomainusername = System.Web.HttpContext.Current.Request.LogonUserIdentity.Name.ToString().Split('\\').Last();
+                        strDomainusername = System.Web.HttpContext.Current.Request.LogonUserIdentity.Name.Split('\\').Last();
                         ds_UserName = objCommon.UserAuthenticateDomain(strDomainusername);
                         DomainloginCheckUser();
                     }
