@@ -58,7 +58,7 @@ namespace Base
         protected void Message(string messageContent)
         {
             string scriptString = "<script language='javascript' type='text/javascript'>";
-            scriptString = scriptString + "alert('" + ((string)messageContent).Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
+            scriptString = scriptString + "alert('" + messageContent.Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
             scriptString = scriptString + " </script>";
             RegisterStartupScript("setScript", scriptString);
         }
@@ -66,7 +66,7 @@ namespace Base
         protected void MessageWithRedirect(string messageContent, string ToPage)
         {
             string scriptString = "<script language='javascript' type='text/javascript'>";
-            scriptString = scriptString + "alert('" + ((string)messageContent).Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
+            scriptString = scriptString + "alert('" + messageContent.Replace("'", " ").Replace("\n", "").Replace("\r", "") + "');";
             scriptString = scriptString + "location.href='" + ToPage + "';";
             scriptString = scriptString + " </script>";
             RegisterStartupScript("setScript", scriptString);
